@@ -187,9 +187,11 @@ namespace NetworkBrowserControl
             else
                 SearchText.Visibility = System.Windows.Visibility.Collapsed;
             ObservableCollection<Device> displayedList = DeviceList.ItemsSource as ObservableCollection<Device>;
-            // This rebuilds the displayed list from the full device list each time. The no-result
-            // text below reflects only this text match; the web-configurable pass runs after it.
+            // This rebuilds the displayed list from the full device list each time. The
+            // web-configurable pass runs before the no-result text is set, so the text reflects both.
             Filters.TextFilter(FilterBox.Text.ToLower(),Device.GetAllDevices(), displayedList);
+            if (WebConfigurableCheckBox.IsChecked.Value == true)
+                Filters.WebConfigurable(displayedList);
             if(displayedList != null)
             {
                 if (displayedList.Count == 0)
@@ -197,8 +199,6 @@ namespace NetworkBrowserControl
                 else
                     DeviceListStatus.Text = "";
             }
-            if (WebConfigurableCheckBox.IsChecked.Value == true)
-                Filters.WebConfigurable(displayedList);
         }
 
         //Called when a key is pressed in the empty search box,
