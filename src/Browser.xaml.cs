@@ -93,8 +93,7 @@ namespace NetworkBrowserControl
                 // duplicate key.
                 if(System.Windows.Application.Current.Resources.Contains(currentProperty.Name))
                     break;
-                string stringResource = (string)(currentProperty.GetValue(null,null));
-                System.Windows.Application.Current.Resources.Add(currentProperty.Name,stringResource);
+                System.Windows.Application.Current.Resources.Add(currentProperty.Name, currentProperty.GetValue(null,null));
             }
             InitializeComponent();
             m_GridClickManager = new MouseClickManager(200); // msecs
@@ -230,24 +229,21 @@ namespace NetworkBrowserControl
 
         public void UpdateWaitIndicator(bool refreshInProgress)
         {
-            {
-                DeviceList.Dispatcher.BeginInvoke(
-                    delegate
+            DeviceList.Dispatcher.BeginInvoke(
+                delegate
+                {
+                    WaitControl.Visibility = refreshInProgress ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+                    if (SpinStoryBoard != null)
                     {
-                        WaitControl.Visibility = refreshInProgress ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
-                        var storyboard = SpinStoryBoard;
-                        if (storyboard != null)
+                        // When a refresh ends, collapsing WaitControl is what hides the
+                        // spinner.
+                        if (refreshInProgress)
                         {
-                            // When a refresh ends, collapsing WaitControl is what hides the
-                            // spinner.
-                            if (refreshInProgress)
-                            {
-                                storyboard.Begin();
-                            }
-                           
+                            SpinStoryBoard.Begin();
                         }
-                    });
-            }
+                       
+                    }
+                });
         }
         
         // Enable config button so long as something is selected and has an IP
@@ -340,8 +336,7 @@ namespace NetworkBrowserControl
                     {
                         // Naming the window after the address gives each device its own window and
                         // reuses it for the same device.
-                        string winName = ip; 
-                        HtmlPage.Window.Invoke("open", selected.ConfigURLPath.OriginalString, winName);
+                        HtmlPage.Window.Invoke("open", selected.ConfigURLPath.OriginalString, ip);
                     }
                 }
             }
