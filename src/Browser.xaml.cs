@@ -18,7 +18,7 @@ namespace NetworkBrowserControl
     {
         readonly MouseClickManager m_GridClickManager;
         DiscoveryEngine m_Engine;
-        Thread m_AsynScanThread;
+        Thread m_ScanThread;
         
         //Attached DependencyProperties
         public static readonly DependencyProperty ModeProperty =
@@ -110,8 +110,8 @@ namespace NetworkBrowserControl
             m_Engine = new DiscoveryEngine(this, System.Windows.Browser.HtmlPage.Document.DocumentUri, startupMode);
             // The engine scans on this background thread and calls back into the control from it,
             // which is why the Update methods go through the Dispatcher.
-            m_AsynScanThread = new Thread(m_Engine.ScanAsynchronously);
-            m_AsynScanThread.Start();
+            m_ScanThread = new Thread(m_Engine.ScanAsynchronously);
+            m_ScanThread.Start();
         }
 
         /// <summary>
@@ -256,18 +256,18 @@ namespace NetworkBrowserControl
             }
             // One selected device without an address or a config URL disables the button for the
             // whole selection.
-            bool rightDevice = true;
-            foreach(Device used in DeviceList.SelectedItems)
+            bool allConfigurable = true;
+            foreach(Device selected in DeviceList.SelectedItems)
             {
-                if (String.IsNullOrEmpty(used.GetIPOrHostname()) 
-                    || used.ConfigURLPath == null
-                    || String.IsNullOrEmpty(used.ConfigURLPath.OriginalString))
+                if (String.IsNullOrEmpty(selected.GetIPOrHostname()) 
+                    || selected.ConfigURLPath == null
+                    || String.IsNullOrEmpty(selected.ConfigURLPath.OriginalString))
                 {
-                    rightDevice = false;
+                    allConfigurable = false;
                     break;
                 }
             }
-            ConfigureButton.IsEnabled = rightDevice;
+            ConfigureButton.IsEnabled = allConfigurable;
         }
 
         /// <summary>
